@@ -1,0 +1,50 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using TMPro;
+
+public class LevelChanger : MonoBehaviour
+{
+    public Animator animator;
+
+    public Button playButton;
+    public Button savePlayButton;
+
+    public TMP_InputField Username;
+
+    private FirebaseController firebaseController;
+
+    public void FadeToLevel(int levelIndex)
+    {
+        animator.SetTrigger("FadeOut");
+    }
+
+    private IEnumerator LoadLevelAfterDelay(int levelIndex)
+    {
+        yield return new WaitForSeconds(1.7f);
+
+        SceneManager.LoadSceneAsync(levelIndex);   
+    }
+
+    private void Start()
+    {
+        firebaseController = GameObject.Find("FirebaseController").GetComponent<FirebaseController>();
+    }
+
+    private void Update()
+    {
+        if (PlayerPrefs.GetString("user_username") != "")
+        {
+            playButton.onClick.AddListener(() => FadeToLevel(1));
+        }
+
+        if (Username.text.Trim() != "" && firebaseController.characterSelected > 0)
+        {
+            savePlayButton.onClick.AddListener(() => FadeToLevel(1));
+        }
+        
+    }
+    
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class OfficeDesk : MonoBehaviour
+{
+    public string objectName = "Office";
+
+    public void Interact()
+    {
+        Debug.Log("Interacting with " + objectName);
+    }
+}
