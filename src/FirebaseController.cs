@@ -89,7 +89,7 @@ public class FirebaseController : MonoBehaviour
     User user = new User();
 
     string AuthKey = "YOUR_FIREBASE_API_KEY";
-    string databaseURL = "https://game-db.example";
+    string databaseURL = "https://game-database.example";
     string getLocalId;
     Outline outlineComponent;
 
@@ -365,7 +365,7 @@ public class FirebaseController : MonoBehaviour
     {
         // Reads the whole database root and looks for the current localId; with no match, nothing
         // further happens.
-        RestClient.Get($"{databaseURL}" + ".json?auth=" + idToken).Then(response =>
+        RestClient.Get($"{databaseURL}" + "/.json?auth=" + idToken).Then(response =>
         {
             var data = fsJsonParser.Parse(response.Text);
             Dictionary<string, User> userDictionary = null;
