@@ -17,6 +17,7 @@ public class EndOfDay : MonoBehaviour
 
     public void NextDay()
     {
+        SaveProgress();
     }
 
     private void SaveCoins()

@@ -37,7 +37,7 @@ public class InventoryManager : MonoBehaviour
 
             if (itemSlot[i].isFull == false)
             {
-                if(itemSlot[i].name == this.name || itemSlot[i].quantity == 0)
+                if(itemSlot[i].itemName == itemName || itemSlot[i].quantity == 0)
                 {
                     return itemSlot[i].AddItem(itemName, quantity, itemSprite, itemDescription);
                 }

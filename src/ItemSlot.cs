@@ -195,11 +195,11 @@ public void OnRightClick()
             {
                 Debug.Log("Full Inventory Capacity");                
                 fullCapacity.gameObject.SetActive(true);
-                audioManager.PlayBuySound(audioManager.NotBuy);
+                audioManager.PlayNotBuySound(audioManager.NotBuy);
                 return;
             } else {
                 Debug.Log("Not enough coins!");
-                audioManager.PlayBuySound(audioManager.NotBuy);
+                audioManager.PlayNotBuySound(audioManager.NotBuy);
                 return;
             }
 
