@@ -160,10 +160,6 @@ public class FirebaseServer : IDisposable
 
     private (int, string) SignUp(string email, string password)
     {
-        if (email == "" || password == "")
-        {
-            return Error(400, email == "" ? "MISSING_EMAIL" : "MISSING_PASSWORD");
-        }
         if (accounts.ContainsKey(email))
         {
             return Error(400, "EMAIL_EXISTS");
