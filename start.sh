@@ -9,7 +9,12 @@ port=${FIREBASE_PORT:-9099}
 export FIREBASE_EMULATOR_HOST=127.0.0.1:$port
 export PLAYERPREFS_PATH=${PLAYERPREFS_PATH:-$PWD/playerprefs.json}
 if ! (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null; then
+    : > firebase-server.log
     nohup dotnet stubs/FirebaseServer/bin/Debug/net10.0/FirebaseServer.dll "$FIREBASE_EMULATOR_HOST" > firebase-server.log 2>&1 &
-    until (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null; do sleep 0.1; done
+    server=$!
+    until grep -q "listening on" firebase-server.log; do
+        kill -0 $server 2>/dev/null || { cat firebase-server.log; exit 1; }
+        sleep 0.1
+    done
 fi
 exec dotnet example/bin/Debug/net10.0/Example.dll

@@ -645,7 +645,7 @@ public class FirebaseController : MonoBehaviour
 
         // The start value -1 means no skin has been picked yet, and this check blocks the save
         // until one is.
-        if (characterSelected <= 0)
+        if (characterSelected < 0)
         {
             WarningLabel.text = "NOTE: Please customize your character skin.";
             return;

@@ -40,7 +40,7 @@ public class LevelChanger : MonoBehaviour
             playButton.onClick.AddListener(() => FadeToLevel(1));
         }
 
-        if (Username.text.Trim() != "" && firebaseController.characterSelected > 0)
+        if (Username.text.Trim() != "" && firebaseController.characterSelected >= 0)
         {
             savePlayButton.onClick.AddListener(() => FadeToLevel(1));
         }

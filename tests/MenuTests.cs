@@ -122,19 +122,19 @@ public class MenuTests
         game.SignUp();
         game.Do("click Play");
         game.Until(() => Game.Shown("UsernamePanel"));
-        game.Do("click Card1", "click Card3");
-        Assert.Equal(Color.yellow, Game.Get<TMP_Text>("CardText3").color);
-        Assert.Equal(new Color(0f, 192f / 255f, 1f), Game.Get<Outline>("Card3").effectColor);
-        Assert.Equal((Color.white, Color.black), (Game.Get<TMP_Text>("CardText1").color, Game.Get<Outline>("Card1").effectColor));
+        game.Do("click Card3", "click Card0");
+        Assert.Equal(Color.yellow, Game.Get<TMP_Text>("CardText0").color);
+        Assert.Equal(new Color(0f, 192f / 255f, 1f), Game.Get<Outline>("Card0").effectColor);
+        Assert.Equal((Color.white, Color.black), (Game.Get<TMP_Text>("CardText3").color, Game.Get<Outline>("Card3").effectColor));
         game.Do("type Username  Zoe" + game.Email.Substring(0, 6) + " ");
         game.Host.Frame();
         game.Do("click Save");
-        Assert.True(Game.Get<Animator>("Fade").GetBool("FadeOut"));
         game.Until(() => Engine.loadedScene == 1);
+        Assert.Single(game.Log.Split('\n'), line => line == "[animation] Fade FadeOut");
         Assert.Contains("Day created!", game.Log);
         JsonNode record = game.Db();
         Assert.Equal("Zoe" + game.Email.Substring(0, 6), (string)record["username"]);
-        Assert.Equal("{\"character\":\"3\",\"day\":\"1\",\"coins\":\"0\",\"reputation\":\"0\",\"speed\":\"1\",\"dash\":\"False\",\"stamina\":\"1\"}",
+        Assert.Equal("{\"character\":\"0\",\"day\":\"1\",\"coins\":\"0\",\"reputation\":\"0\",\"speed\":\"1\",\"dash\":\"False\",\"stamina\":\"1\"}",
             new JsonObject { ["character"] = (string)record["character"], ["day"] = (string)record["day"], ["coins"] = (string)record["Items"]["coins"],
                 ["reputation"] = (string)record["Items"]["reputation"], ["speed"] = (string)record["Skills"]["speed"], ["dash"] = (string)record["Skills"]["dash"],
                 ["stamina"] = (string)record["Skills"]["stamina"] }.ToJsonString());

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's media components: Sprite (a named blank), AudioClip (a name and
 // a length), AudioSource (writes a line naming each clip it starts) and Animator (keeps the
-// parameters set, so they can be read back).
+// parameters set, so they can be read back, and writes a line naming each trigger it is given; it
+// plays no animation, so a trigger stays set and giving it again writes nothing).
 using System;
 using System.Collections.Generic;
 
@@ -30,7 +31,15 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
-        public void SetTrigger(string name) => parameters[name] = true;
+        public void SetTrigger(string name)
+        {
+            if (!GetBool(name))
+            {
+                parameters[name] = true;
+                Console.WriteLine("[animation] " + this.name + " " + name);
+            }
+        }
+
         public void SetBool(string name, bool value) => parameters[name] = value;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out object value) && (bool)value;
