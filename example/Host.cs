@@ -75,7 +75,6 @@ public class Host
                 {
                     Slider slider = target?.GetComponent<Slider>();
                     TMP_Dropdown dropdown = target?.GetComponent<TMP_Dropdown>();
-                    Toggle toggle = target?.GetComponent<Toggle>();
                     if (slider != null)
                     {
                         slider.value = float.Parse(value, CultureInfo.InvariantCulture);
@@ -83,10 +82,6 @@ public class Host
                     else if (dropdown != null)
                     {
                         dropdown.value = int.Parse(value);
-                    }
-                    else if (toggle != null)
-                    {
-                        toggle.isOn = bool.Parse(value);
                     }
                 });
                 break;

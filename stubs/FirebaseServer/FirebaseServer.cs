@@ -9,7 +9,7 @@ using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
 
-public class FirebaseServer : IDisposable
+public class FirebaseServer
 {
     private const string Alphanumerics = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
     private readonly object gate = new object();
@@ -28,11 +28,6 @@ public class FirebaseServer : IDisposable
     {
         listener.Start();
         new Thread(Listen) { IsBackground = true }.Start();
-    }
-
-    public void Dispose()
-    {
-        listener.Close();
     }
 
     private void Listen()
@@ -87,10 +82,6 @@ public class FirebaseServer : IDisposable
         string text = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
         if (host == "identitytoolkit.googleapis.com" || host == "securetoken.googleapis.com")
         {
-            if (request.HttpMethod != "POST")
-            {
-                return Error(405, "METHOD_NOT_ALLOWED");
-            }
             JsonNode input = JsonNode.Parse(text);
             lock (gate)
             {
@@ -133,15 +124,7 @@ public class FirebaseServer : IDisposable
                 case "PUT":
                     JsonNode value = JsonNode.Parse(text);
                     string reply = value?.ToJsonString() ?? "null";
-                    if (path.Count == 0)
-                    {
-                        databases[host] = value;
-                    }
-                    else
-                    {
-                        Reach(host, path, path.Count - 1)[path[^1]] = value;
-                    }
-                    databases[host] = Prune(databases[host]);
+                    Reach(host, path, path.Count - 1)[path[^1]] = value;
                     return (200, reply);
                 case "PATCH":
                     JsonObject patch = (JsonObject)JsonNode.Parse(text);
@@ -150,7 +133,6 @@ public class FirebaseServer : IDisposable
                     {
                         target[pair.Key] = pair.Value?.DeepClone();
                     }
-                    databases[host] = Prune(databases[host]);
                     return (200, patch.ToJsonString());
                 default:
                     return (405, "{\"error\":\"Method not allowed\"}");
@@ -177,10 +159,8 @@ public class FirebaseServer : IDisposable
         JsonObject reply = new JsonObject
         {
             ["localId"] = account.LocalId,
-            ["email"] = email,
             ["idToken"] = Issue(idTokens, account.LocalId),
             ["refreshToken"] = Issue(refreshTokens, account.LocalId),
-            ["expiresIn"] = "3600",
         };
         return (200, reply.ToJsonString());
     }
@@ -195,9 +175,6 @@ public class FirebaseServer : IDisposable
         {
             ["id_token"] = Issue(idTokens, localId),
             ["refresh_token"] = Issue(refreshTokens, localId),
-            ["expires_in"] = "3600",
-            ["token_type"] = "Bearer",
-            ["user_id"] = localId,
         };
         return (200, reply.ToJsonString());
     }
@@ -219,22 +196,6 @@ public class FirebaseServer : IDisposable
             node = child;
         }
         return node;
-    }
-
-    private static JsonNode Prune(JsonNode node)
-    {
-        if (!(node is JsonObject obj))
-        {
-            return node;
-        }
-        foreach (string key in obj.Select(pair => pair.Key).ToList())
-        {
-            if (Prune(obj[key]) == null)
-            {
-                obj.Remove(key);
-            }
-        }
-        return obj.Count == 0 ? null : obj;
     }
 
     private static string Issue(Dictionary<string, string> issued, string localId)

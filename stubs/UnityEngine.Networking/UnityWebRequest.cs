@@ -42,10 +42,6 @@ namespace UnityEngine.Networking
             {
                 request.error = e.HttpRequestError == HttpRequestError.NameResolutionError ? "Cannot resolve destination host" : "Cannot connect to destination host";
             }
-            catch (TaskCanceledException)
-            {
-                request.error = "Request timeout";
-            }
             return request;
         }
     }

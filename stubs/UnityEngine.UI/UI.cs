@@ -34,7 +34,6 @@ namespace UnityEngine.UI
     {
         private float current;
         public float minValue;
-        public float maxValue = 1f;
         public SliderEvent onValueChanged = new SliderEvent();
 
         public float value
@@ -42,7 +41,7 @@ namespace UnityEngine.UI
             get => current;
             set
             {
-                float clamped = Mathf.Clamp(value, minValue, maxValue);
+                float clamped = System.Math.Max(value, minValue);
                 if (clamped != current)
                 {
                     current = clamped;

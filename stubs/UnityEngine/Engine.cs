@@ -207,7 +207,7 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsDefined(typeof(NonSerializedAttribute)) && !field.IsInitOnly)
+                        if (field.IsPublic || field.IsDefined(typeof(SerializeField)))
                         {
                             object value = field.GetValue(pair.Key);
                             field.SetValue(pair.Value, value is Object reference && map.TryGetValue(reference, out Object mapped) ? mapped : value);

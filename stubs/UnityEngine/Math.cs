@@ -100,7 +100,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Clamp01(float value) => Math.Clamp(value, 0f, 1f);
-        public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float Log10(float f) => MathF.Log10(f);
         public static int CeilToInt(float f) => (int)MathF.Ceiling(f);

@@ -67,7 +67,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         A,
         D,
         E,
