@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.AI;
 
 /// <summary>
 /// Keeps at most one customer alive: Update spawns nothing until the current customer is destroyed
@@ -64,6 +65,7 @@ public class CustomerSpawner : MonoBehaviour
             if (customerMovement != null && endPoint != null)
             {
                 customerMovement.destinationPoint = endPoint;
+                customerMovement.GetComponent<NavMeshAgent>().SetDestination(endPoint.position);
             }
 
             // Gives the customer five seconds to walk toward endPoint before it is removed.

@@ -54,7 +54,7 @@ public class DisplayUsername : MonoBehaviour
                 fsData data = fsJsonParser.Parse(response.Text);
                 User usersData = null;
                 serializer.TryDeserialize(data, ref usersData);
-                if (usersData.username != "")
+                if (usersData != null && usersData.username != "")
                 {
                     string username = usersData.username;
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using UnityEngine;
 using Proyecto26;
 using UnityEngine.SceneManagement;
@@ -747,7 +748,8 @@ public class FirebaseController : MonoBehaviour
                 var data = fsJsonParser.Parse(response.Text);
                 User userData = null;
                 serializer.TryDeserialize(data, ref userData);
-                if (userData.username == "")
+                // A missing record, read back as null, has no name yet either.
+                if (userData == null || userData.username == "")
                 {
                     userNamePanel.SetActive(true);
                     playPanel.SetActive(false);
@@ -853,6 +855,8 @@ public class FirebaseController : MonoBehaviour
                 {
                     notificationForgotLabel.text = "This email doesn't have an account";
                     notificationForgotLabel.gameObject.SetActive(true);
+                    successForgotLabel.gameObject.SetActive(false);
+                    successEyeIcon.gameObject.SetActive(false);
                     return;
                 }
 
@@ -862,7 +866,7 @@ public class FirebaseController : MonoBehaviour
                 notificationForgotLabel.gameObject.SetActive(false);
                 Debug.Log("Password reset email sent.2");
                 Debug.Log("Password reset email sent.3");
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
     }
 

@@ -221,12 +221,12 @@ public void OnRightClick()
             Debug.Log($"Dropping {itemName}");
             quantity -= 1;
             quantityText.text = quantity.ToString();
+            isFull = false;
 
             if (quantity <= 0)
             {
                 itemImage.sprite = emptySprite;
                 quantityText.enabled = false;
-                isFull = false;
                 itemDescription = "";
                 itemName = "";
                 itemDescriptionNameText.text = "";

@@ -16,6 +16,10 @@ public class LevelChanger : MonoBehaviour
 
     private FirebaseController firebaseController;
 
+    // Each button gets its fade listener once, not once per frame.
+    private bool playListenerAdded;
+    private bool saveListenerAdded;
+
     public void FadeToLevel(int levelIndex)
     {
         animator.SetTrigger("FadeOut");
@@ -35,14 +39,16 @@ public class LevelChanger : MonoBehaviour
 
     private void Update()
     {
-        if (PlayerPrefs.GetString("user_username") != "")
+        if (!playListenerAdded && PlayerPrefs.GetString("user_username") != "")
         {
             playButton.onClick.AddListener(() => FadeToLevel(1));
+            playListenerAdded = true;
         }
 
-        if (Username.text.Trim() != "" && firebaseController.characterSelected >= 0)
+        if (!saveListenerAdded && Username.text.Trim() != "" && firebaseController.characterSelected >= 0)
         {
             savePlayButton.onClick.AddListener(() => FadeToLevel(1));
+            saveListenerAdded = true;
         }
         
     }

@@ -27,5 +27,11 @@ public class PlayerInputActions
             Move.Enable();
             Interact.Enable();
         }
+
+        public void Disable()
+        {
+            Move.Disable();
+            Interact.Disable();
+        }
     }
 }

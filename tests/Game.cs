@@ -92,11 +92,11 @@ public sealed class Game
         Host.Frames(5f);
     }
 
-    /// <summary>Reads, or with a body patches, the player's record under path.</summary>
-    public JsonNode Db(string path = "", string patch = null)
+    /// <summary>Reads, or with a body patches (or puts), the player's record under path.</summary>
+    public JsonNode Db(string path = "", string patch = null, string method = "PATCH")
     {
         string url = "http://" + Server + "/game-database.example/" + PlayerPrefs.GetString("user_localId") + path + ".json?auth=" + PlayerPrefs.GetString("user_idToken");
-        HttpRequestMessage request = new HttpRequestMessage(patch == null ? HttpMethod.Get : HttpMethod.Patch, url);
+        HttpRequestMessage request = new HttpRequestMessage(patch == null ? HttpMethod.Get : new HttpMethod(method), url);
         request.Content = patch == null ? null : new StringContent(patch, Encoding.UTF8);
         return JsonNode.Parse(Http.Send(request).Content.ReadAsStringAsync().Result);
     }

@@ -103,6 +103,9 @@ public class MenuTests
         game.Until(() => Game.Shown("UsernamePanel"));
         Assert.NotEqual(token, PlayerPrefs.GetString("user_idToken"));
         Assert.False(Game.Shown("PlayPanel"));
+        game.Db("", "null", "PUT");
+        game.Do("click Back", "click Play");
+        game.Until(() => Game.Shown("UsernamePanel"));
 
         game.Db("", "{\"username\":\"Ann\"}");
         game.Do("click Back", "click Play");

@@ -32,6 +32,8 @@ namespace UnityEngine.InputSystem
             }
         }
 
+        public void Disable() => enabledActions.Remove(this);
+
         /// <summary>The 2D vector composite: right minus left, up minus down.</summary>
         public TValue ReadValue<TValue>() where TValue : struct
         {

@@ -1,13 +1,15 @@
 // Stand-in for the Unity engine's player loop, driven by a host (the example, or a test). It
-// builds the scenes the host registers, calls the scripts' Awake, OnEnable, Start and Update by
-// name as Unity does, runs coroutines, runs what other threads queue for the main thread (web
-// replies, task continuations) and loads a scene at the end of the frame that asked for it.
+// builds the scenes the host registers, calls the scripts' Awake, OnEnable, Start, Update and
+// OnDestroy by name as Unity does, runs coroutines, runs what other threads post to the main
+// thread's synchronization context (web replies, task continuations scheduled on it) and loads a
+// scene at the end of the frame that asked for it.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine.InputSystem;
 
@@ -78,11 +80,19 @@ namespace UnityEngine
         /// <summary>Runs host work (a click, a typed value) as the engine's main thread does.</summary>
         public static void Run(Action action)
         {
-            Task task = new Task(action);
-            task.RunSynchronously(mainThread);
-            if (task.Exception != null)
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(mainThread);
+            try
             {
-                Debug.LogError(task.Exception.InnerException);
+                action();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
             }
         }
 
@@ -120,7 +130,7 @@ namespace UnityEngine
             }
         });
 
-        internal static TaskScheduler scheduler => mainThread;
+        internal static TaskScheduler scheduler => TaskScheduler.FromCurrentSynchronizationContext();
 
         internal static IEnumerable<GameObject> Live() => objects.Where(g => g.activeInHierarchy).ToList();
 
@@ -145,6 +155,10 @@ namespace UnityEngine
 
         internal static void SetActive(GameObject gameObject, bool value)
         {
+            if (SynchronizationContext.Current != mainThread)
+            {
+                throw new InvalidOperationException("SetActive can only be called from the main thread.");
+            }
             bool was = gameObject.activeInHierarchy;
             gameObject.active = value;
             if (!was && Awake(gameObject))
@@ -182,6 +196,10 @@ namespace UnityEngine
             foreach (Transform child in gameObject.transform)
             {
                 Destroy(child.gameObject);
+            }
+            foreach (Behaviour behaviour in gameObject.components.OfType<Behaviour>().Where(b => b.awoken).ToList())
+            {
+                Call(behaviour, "OnDestroy");
             }
             gameObject.components.ForEach(c => c.destroyed = true);
             coroutines.ForEach(c => c.stopped |= c.owner.destroyed);
@@ -342,22 +360,24 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The engine's main thread: work queued here runs inside a frame.</summary>
-        private sealed class MainThread : TaskScheduler
+        /// <summary>
+        /// The engine's main thread, as its synchronization context: work posted here runs inside
+        /// a frame. As in Unity, this is no task scheduler, so a ContinueWith that names none runs
+        /// on a pool thread.
+        /// </summary>
+        private sealed class MainThread : SynchronizationContext
         {
-            private readonly ConcurrentQueue<Task> queue = new ConcurrentQueue<Task>();
+            private readonly ConcurrentQueue<(SendOrPostCallback, object)> queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
 
             public void RunQueued()
             {
-                for (int count = queue.Count; count > 0 && queue.TryDequeue(out Task task); count--)
+                for (int count = queue.Count; count > 0 && queue.TryDequeue(out (SendOrPostCallback call, object state) work); count--)
                 {
-                    TryExecuteTask(task);
+                    work.call(work.state);
                 }
             }
 
-            protected override void QueueTask(Task task) => queue.Enqueue(task);
-            protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) => !taskWasPreviouslyQueued && TryExecuteTask(task);
-            protected override IEnumerable<Task> GetScheduledTasks() => queue.ToArray();
+            public override void Post(SendOrPostCallback d, object state) => queue.Enqueue((d, state));
         }
     }
 }
