@@ -16,7 +16,7 @@ public class LevelChanger : MonoBehaviour
 
     private FirebaseController firebaseController;
 
-    // Each button gets its fade listener once, not once per frame.
+    // Each button gets its fade listener once.
     private bool playListenerAdded;
     private bool saveListenerAdded;
 
