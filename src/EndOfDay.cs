@@ -111,11 +111,11 @@ public class EndOfDay : MonoBehaviour
     {
         // The local day is incremented before the request, so PlayerPrefs holds the new day even
         // if the request fails.
-        int empty = PlayerPrefs.GetInt("user_day") + 1;
+        int nextDay = PlayerPrefs.GetInt("user_day") + 1;
         // Store and save
-        PlayerPrefs.SetInt("user_day", empty);
+        PlayerPrefs.SetInt("user_day", nextDay);
 
-        string jsonData = "{\"day\": \"" + empty + "\"}";
+        string jsonData = "{\"day\": \"" + nextDay + "\"}";
 
         string user_localId = PlayerPrefs.GetString("user_localId");
         string user_idToken = PlayerPrefs.GetString("user_idToken");

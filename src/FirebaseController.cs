@@ -374,12 +374,12 @@ public class FirebaseController : MonoBehaviour
 
             Debug.Log("do we reach here");
 
-            foreach (User userID in userDictionary.Values)
+            foreach (User user in userDictionary.Values)
             {
-                if (userID.localId == localId)
+                if (user.localId == localId)
                 {
                     Debug.Log("Got the ID");
-                    getLocalId = userID.localId;
+                    getLocalId = user.localId;
                     RetrieveFromDatabase();
                     break;
                 }
